@@ -171,7 +171,7 @@ namespace Belrevia.Cms.ACCDAL
         /// </summary>
         public ClassItem ShowClass(int classId, int columnId)
         {
-            ClassItem li = new ClassItem();
+            ClassItem li = null;
             string sql;
             if (columnId == 0) 
             { 
@@ -189,6 +189,7 @@ namespace Belrevia.Cms.ACCDAL
                 {
                     if (sdr.Read())
                     {
+                        li = new ClassItem();
                         li.id = sdr.GetInt32(0);
                         li.name = sdr.GetString(1);
                     }
@@ -202,7 +203,7 @@ namespace Belrevia.Cms.ACCDAL
         /// </summary>
         public ClassItem ShowColumn(int columnId)
         {
-            ClassItem li = new ClassItem();
+            ClassItem li = null;
             string sql = "SELECT ColumnName FROM BelreviaColumn WHERE ID=" + columnId;
             using (OleDbConnection conn = DbHelper.ACCLink())
             {
@@ -212,6 +213,7 @@ namespace Belrevia.Cms.ACCDAL
                 {
                     if (sdr.Read())
                     {
+                        li = new ClassItem();
                         li.name = sdr.GetString(0);
                     }
                 }
@@ -285,6 +287,7 @@ namespace Belrevia.Cms.ACCDAL
                 {
                     if (sdr.Read())
                     {
+                        li = new ClassItem();
                         li.id = sdr.GetInt32(0);
                     }
                 }
@@ -803,6 +806,7 @@ namespace Belrevia.Cms.ACCDAL
                 {
                     if (sdr.Read())
                     {
+                        li = new ClassItem();
                         li.name = sdr.GetString(0);
                         li.logo = sdr.GetString(1);
                         li.url = sdr.GetString(2);

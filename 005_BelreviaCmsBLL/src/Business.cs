@@ -10,9 +10,9 @@ namespace Belrevia.Cms.BLL
 {
       /// <summary>
       /// This passes calls through to the data layer. The read methods keep results in
-      /// HttpRuntime.Cache, which is shared by all users of the application. The write methods here
-      /// never remove those entries, so cached lists and items can lag behind edits until they
-      /// expire, after one to three hours.
+      /// HttpRuntime.Cache, which is shared by all users of the application. The write methods here,
+      /// ViewNum aside, never remove those entries, so cached lists and items can lag behind edits
+      /// until they expire, after one to three hours.
       /// </summary>
       public class Business
       {
@@ -33,6 +33,8 @@ namespace Belrevia.Cms.BLL
            }
            //浏览新闻
            public static int ViewNum(int id) {
+               // The cached article would keep its old view count, so it is dropped here.
+               HttpRuntime.Cache.Remove("ShowArticle" + id.ToString());
                return Dal.ViewNum(id);
            }
            //删除文章
@@ -113,8 +115,8 @@ namespace Belrevia.Cms.BLL
                 string key="ShowArticle"+id.ToString();
                 if (HttpRuntime.Cache[key] == null)
                 {
-                    // The cache key depends only on the id. ViewNum updates never reach this
-                    // cached copy until it expires.
+                    // The cache key depends only on the id. ViewNum drops this entry, so the
+                    // next read shows the new count.
                     HttpRuntime.Cache.Insert(key, Dal.ShowArticle(id), null, System.DateTime.Now.AddHours(1), System.TimeSpan.Zero);
                     return HttpRuntime.Cache[key] as Article;
                 }

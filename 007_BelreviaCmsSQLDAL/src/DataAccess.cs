@@ -189,7 +189,7 @@ namespace Belrevia.Cms.SQLDAL
         /// <returns></returns>
         public ClassItem ShowClass(int classId, int columnId)
         {
-            ClassItem el = new ClassItem();
+            ClassItem el = null;
             using (SqlConnection conn = DbHelper.SQLLink())
             {
                 SqlCommand cmd = conn.CreateCommand();
@@ -211,6 +211,7 @@ namespace Belrevia.Cms.SQLDAL
                 {
                     if (reader.Read())
                     {
+                        el = new ClassItem();
                         el.id = reader.GetInt32(0);
                         el.name = reader.GetString(1);
                     }
@@ -225,7 +226,7 @@ namespace Belrevia.Cms.SQLDAL
         /// <returns></returns>
         public ClassItem ShowColumn(int columnId)
         {
-            ClassItem el = new ClassItem();
+            ClassItem el = null;
             using (SqlConnection conn = DbHelper.SQLLink())
             {
                 SqlCommand cmd = conn.CreateCommand();
@@ -240,6 +241,7 @@ namespace Belrevia.Cms.SQLDAL
                 {
                     if (reader.Read())
                     {
+                        el = new ClassItem();
                         el.name = reader.GetString(0);
                     }
                 }

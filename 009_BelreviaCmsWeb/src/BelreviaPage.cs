@@ -8,6 +8,12 @@ namespace Belrevia.Cms.Web
 {
     public class BelreviaPage : System.Web.UI.Page
     {
+        protected override void OnInit(EventArgs e)
+        {
+            BelreviaSkinUrl();
+            base.OnInit(e);
+        }
+
         /// <summary>
         /// The skin control takes the page's file name, so TopicRead.aspx loads TopicRead.ascx from
         /// the chosen skin folder.

@@ -28,7 +28,7 @@ namespace Belrevia.Cms.Web
         {
             dt = Business.RssArticle();
             StringBuilder rss = new StringBuilder();
-            rss.Append("<?xml version=\"1.0\" encoding=\"gb2312\"?>");
+            rss.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             rss.Append("<rss version=\"2.0\">");
             rss.Append("\t<channel>");
             rss.Append("\t\t<title>" + SysName + " Rss Feed</title>");
