@@ -287,7 +287,6 @@ namespace Belrevia.Cms.ACCDAL
                 {
                     if (sdr.Read())
                     {
-                        li = new ClassItem();
                         li.id = sdr.GetInt32(0);
                     }
                 }
@@ -806,7 +805,6 @@ namespace Belrevia.Cms.ACCDAL
                 {
                     if (sdr.Read())
                     {
-                        li = new ClassItem();
                         li.name = sdr.GetString(0);
                         li.logo = sdr.GetString(1);
                         li.url = sdr.GetString(2);

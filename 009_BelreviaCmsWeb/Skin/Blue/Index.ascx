@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Belrevia.Cms.Web.UserIndex" %>
+<!-- #include file="../Index.inc" -->

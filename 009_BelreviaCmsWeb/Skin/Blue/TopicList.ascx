@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Belrevia.Cms.Web.UserList" %>
+<!-- #include file="../TopicList.inc" -->

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Belrevia.Cms.Web.UserShow" %>
+<!-- #include file="../TopicRead.inc" -->

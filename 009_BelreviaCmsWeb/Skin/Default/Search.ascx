@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Belrevia.Cms.Web.UserSearch" %>
+<!-- #include file="../Search.inc" -->

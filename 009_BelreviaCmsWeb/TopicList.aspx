@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Belrevia.Cms.Web.BelreviaPage" %>

@@ -1,0 +1,4 @@
+<%@ Page Language="C#" Inherits="Belrevia.Cms.Web.CacheMan" %>
+<!-- #include file="admin.inc" -->
+<%= Caches %>
+</body></html>
