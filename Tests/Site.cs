@@ -137,6 +137,11 @@ namespace Belrevia.Cms.Tests
             }
         }
 
+        public byte[] Bytes(string url)
+        {
+            return http.GetByteArrayAsync(url).Result;
+        }
+
         public string Find(string html, string pattern)
         {
             Match m = Regex.Match(html, pattern);
@@ -150,7 +155,7 @@ namespace Belrevia.Cms.Tests
         /// </summary>
         public string Code(bool login = false)
         {
-            byte[] gif = http.GetByteArrayAsync("RndCode.aspx?n=1&w=12&ftcolor=Black&bgcolor=White&drcolor=Red" + (login ? "&s=L" : "")).Result;
+            byte[] gif = Bytes("RndCode.aspx?n=1&w=12&ftcolor=Black&bgcolor=White&drcolor=Red" + (login ? "&s=L" : ""));
             using (Bitmap image = new Bitmap(new MemoryStream(gif)))
             using (Font font = new Font("Arial", 9, FontStyle.Bold))
             {
@@ -173,6 +178,11 @@ namespace Belrevia.Cms.Tests
                     }
                 }).First().ToString();
             }
+        }
+
+        public string Remark(string article, string guest, string body)
+        {
+            return Post("TopicRead.aspx?id=" + article, "Guest", guest, "Body", body, "Rnd", Code());
         }
 
         public string Login(string user, string password)
