@@ -1,13 +1,13 @@
 #!/usr/bin/env bash
 # Starts Belrevia CMS on 127.0.0.1: the SQL Server stand-in (stubs/SqlServer), fastcgi-mono-server4
-# and nginx; builds first if needed. Stops them all on Ctrl-C or TERM.
+# and nginx, after an incremental build. Stops them all on Ctrl-C or TERM.
 # Settings: WEB_PORT (8080), FCGI_PORT (9000), DATA (data/belrevia.db); the stand-in listens on the
 # port named in 009_BelreviaCmsWeb/web.config's BelreviaConnStr.
 cd "$(dirname "$0")" || exit 1
 WEB_PORT=${WEB_PORT:-8080} FCGI_PORT=${FCGI_PORT:-9000} DATA=${DATA:-data/belrevia.db}
 DB_PORT=$(grep -o 'Server=127.0.0.1,[0-9]*' 009_BelreviaCmsWeb/web.config | cut -d, -f2)
 SERVER=stubs/SqlServer/bin/Debug/net48/SqlServer.exe
-[ -f 009_BelreviaCmsWeb/bin/Belrevia.Cms.Web.dll ] && [ -f $SERVER ] || dotnet build || exit 1
+dotnet build -v q -nologo > /dev/null || dotnet build || exit 1
 mkdir -p "$(dirname "$DATA")"
 RUN=$(mktemp -d)
 trap exit INT TERM
