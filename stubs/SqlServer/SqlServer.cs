@@ -63,18 +63,25 @@ class SqlServer
             NetworkStream stream = client.GetStream();
             byte type;
             byte[] msg;
-            while ((msg = ReadMessage(stream, out type)) != null)
+            try
             {
-                Tds w = new Tds();
-                if (type == 0x12)
-                    w.Prelogin();
-                else if (type == 0x10)
-                    w.LoginAck();
-                else if (type == 0x03)
-                    lock (dbLock) Rpc(db, msg, w);
-                else
-                    w.Done(0xFD, 0, 0, 0);
-                w.Send(stream);
+                while ((msg = ReadMessage(stream, out type)) != null)
+                {
+                    Tds w = new Tds();
+                    if (type == 0x12)
+                        w.Prelogin();
+                    else if (type == 0x10)
+                        w.LoginAck();
+                    else if (type == 0x03)
+                        lock (dbLock) Rpc(db, msg, w);
+                    else
+                        w.Done(0xFD, 0, 0, 0);
+                    w.Send(stream);
+                }
+            }
+            catch (IOException)
+            {
+                // The client went away.
             }
         }
     }
@@ -105,8 +112,21 @@ class SqlServer
         return true;
     }
 
-    /// <summary>An RPC request: the procedure name and its parameters, run on SQLite.</summary>
+    /// <summary>An RPC request; what fails is answered with an error.</summary>
     static void Rpc(SqliteConnection db, byte[] m, Tds w)
+    {
+        try
+        {
+            Call(db, m, w);
+        }
+        catch (Exception e)
+        {
+            w.Error(e.Message);
+        }
+    }
+
+    /// <summary>Reads the procedure name and its parameters, runs it and writes the output value.</summary>
+    static void Call(SqliteConnection db, byte[] m, Tds w)
     {
         int p = BitConverter.ToInt32(m, 0);
         int len = BitConverter.ToUInt16(m, p);
@@ -163,22 +183,15 @@ class SqlServer
             }
             a[name] = v;
         }
-        try
-        {
-            object outValue = Call(db, proc, a, w);
-            w.ReturnValue(outOrdinal, outName, outValue);
-        }
-        catch (Exception e)
-        {
-            w.Error(proc + ": " + e.Message);
-        }
+        w.ReturnValue(outOrdinal, outName, Run(db, proc, a, w));
     }
 
-    static object Call(SqliteConnection db, string proc, Dictionary<string, object> a, Tds w)
+    /// <summary>Runs stored procedure proc as Belrevia.sql defines it; returns its output value.</summary>
+    static object Run(SqliteConnection db, string proc, Dictionary<string, object> a, Tds w)
     {
-        foreach (string key in new[] { "@Time" })
-            if (a.ContainsKey(key))
-                a[key] = DateTime.Parse((string)a[key]).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        // @Time comes as text, as the web's culture writes it; SQLite keeps times as ISO text.
+        if (a.ContainsKey("@Time"))
+            a["@Time"] = DateTime.Parse((string)a["@Time"]).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         string tb = Arg(a, "@tbName"), fields = Arg(a, "@strFields"), where = Arg(a, "@strWhere");
         switch (proc)
         {
@@ -262,7 +275,7 @@ class SqlServer
                 using (SqliteDataReader r = cmd.ExecuteReader())
                     w.Rows(r);
             else
-                w.Done(0xFF, 0x11, 0xC3, cmd.ExecuteNonQuery());
+                w.Done(0xFF, 0x11, 0xC3, cmd.ExecuteNonQuery()); // 0xC3 (not SELECT): the count is rows affected
         }
     }
 }
