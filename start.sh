@@ -7,7 +7,7 @@ cd "$(dirname "$0")" || exit 1
 WEB_PORT=${WEB_PORT:-8080} FCGI_PORT=${FCGI_PORT:-9000} DATA=${DATA:-data/belrevia.db}
 DB_PORT=$(grep -o 'Server=127.0.0.1,[0-9]*' 009_BelreviaCmsWeb/web.config | cut -d, -f2)
 SERVER=stubs/SqlServer/bin/Debug/net48/SqlServer.exe
-dotnet build -v q -nologo > /dev/null || dotnet build || exit 1
+dotnet build -v q -nologo || exit 1
 mkdir -p "$(dirname "$DATA")"
 RUN=$(mktemp -d)
 trap exit INT TERM

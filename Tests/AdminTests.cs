@@ -15,11 +15,6 @@ namespace Belrevia.Cms.Tests
             admin = site.Admin;
         }
 
-        string NewClass()
-        {
-            return site.AddClass(site.AddColumn(site.Name("后台栏目")), site.Name("后台分类"));
-        }
-
         [Fact]
         public void LoginOpensTheAdminPages()
         {
@@ -42,7 +37,7 @@ namespace Belrevia.Cms.Tests
         public void ArticleListDeletesTheChecked()
         {
             string topic = site.Name("删除文章");
-            string article = site.AddArticle(NewClass(), topic);
+            string article = site.AddArticle(site.NewClass(), topic);
             string page = admin.Post("belreviaBody.aspx", "TopicID", article);
             Assert.Contains("删除文章成功", page);
             Assert.DoesNotContain(topic, page);
@@ -69,10 +64,10 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void EditArticleChangesIt()
         {
-            string article = site.AddArticle(NewClass(), site.Name("旧标题"), "<b>旧</b>");
+            string article = site.AddArticle(site.NewClass(), site.Name("旧标题"), "<b>旧</b>");
             string form = admin.Get("belreviaEditArt.aspx?id=" + article);
             Assert.Contains("<textarea name=\"s\" rows=\"20\" cols=\"80\">&lt;b&gt;旧&lt;/b&gt;</textarea>", form);
-            string cls = NewClass(), topic = site.Name("新标题");
+            string cls = site.NewClass(), topic = site.Name("新标题");
             admin.Post("belreviaEditArt.aspx?id=" + article, "sTitle", topic, "sCla", cls, "sAuthor", "改者", "sTime", "2021-01-02", "s", "新内容");
             string page = new Browser().Get("TopicRead.aspx?id=" + article);
             Assert.Contains("<h2 id=\"sTopic\">" + topic + "</h2>", page);
@@ -155,7 +150,7 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void RemarkListDeletesTheChecked()
         {
-            string article = site.AddArticle(NewClass(), site.Name("评论文章"));
+            string article = site.AddArticle(site.NewClass(), site.Name("评论文章"));
             string body = site.Name("评论内容");
             new Browser().Remark(article, "访客", body);
             string page = admin.Get("belreviaRemarkMan.aspx");

@@ -62,7 +62,7 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void ReadArticleCountsViewsAndTakesRemark()
         {
-            string article = site.AddArticle(site.AddClass(site.AddColumn(site.Name("阅读栏目")), site.Name("阅读分类")), site.Name("阅读文章"), "<p>文章正文</p>");
+            string article = site.AddArticle(site.NewClass(), site.Name("阅读文章"), "<p>文章正文</p>");
             Browser visitor = new Browser();
             string page = visitor.Get("TopicRead.aspx?id=" + article);
             Assert.Contains("<div class=\"content\"><p>文章正文</p></div>", page);
@@ -79,7 +79,7 @@ namespace Belrevia.Cms.Tests
         public void SearchFindsTitles()
         {
             string topic = site.Name("Needle搜索");
-            string article = site.AddArticle(site.AddClass(site.AddColumn(site.Name("搜索栏目")), site.Name("搜索分类")), topic);
+            string article = site.AddArticle(site.NewClass(), topic);
             string page = new Browser().Get("Search.aspx?str=needle");
             Assert.Contains("<a href='TopicRead.aspx?id=" + article + "'><B style='color:black;background-color:#A7EDFA'>needle</B>", page);
             Assert.DoesNotContain("TopicRead.aspx", new Browser().Get("Search.aspx?str=" + site.Name("无此")));
@@ -89,7 +89,7 @@ namespace Belrevia.Cms.Tests
         public void RssFeedParsesWithNamesIntact()
         {
             string topic = site.Name("订阅文章");
-            string article = site.AddArticle(site.AddClass(site.AddColumn(site.Name("订阅栏目")), site.Name("订阅分类")), topic);
+            string article = site.AddArticle(site.NewClass(), topic);
             XDocument feed = XDocument.Load(new MemoryStream(new Browser().Bytes("belreviaRss.aspx")));
             Assert.Equal("Belrevia CMS Rss Feed", feed.Root.Element("channel").Element("title").Value);
             XElement item = feed.Descendants("item").Single(i => i.Element("title").Value == topic);

@@ -46,7 +46,7 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void RemarkNeedsEveryFieldAndTheCodeAllowsOneTry()
         {
-            string article = site.AddArticle(site.AddClass(site.AddColumn(site.Name("验证栏目")), site.Name("验证分类")), site.Name("验证文章"));
+            string article = site.AddArticle(site.NewClass(), site.Name("验证文章"));
             Browser visitor = new Browser();
             string page = visitor.Post("TopicRead.aspx?id=" + article, "Guest", "", "Body", "空名", "Rnd", visitor.Code());
             Assert.Contains("<h2 id=\"sTopic\">", page);
@@ -62,7 +62,7 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void RemarkTextIsShownEscapedWithItsLineBreaks()
         {
-            string article = site.AddArticle(site.AddClass(site.AddColumn(site.Name("转义栏目")), site.Name("转义分类")), site.Name("转义文章"));
+            string article = site.AddArticle(site.NewClass(), site.Name("转义文章"));
             Browser visitor = new Browser();
             visitor.Remark(article, "<i>名</i>", "<b>粗</b> 体\r\n\r\n段\r\n行");
             string page = visitor.Get("TopicRead.aspx?id=" + article);
@@ -115,7 +115,7 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void DeletingAnArticleRemovesItsRemarks()
         {
-            string article = site.AddArticle(site.AddClass(site.AddColumn(site.Name("连删栏目")), site.Name("连删分类")), site.Name("连删文章"));
+            string article = site.AddArticle(site.NewClass(), site.Name("连删文章"));
             string body = site.Name("随文评论");
             new Browser().Remark(article, "访客", body);
             Assert.Contains(body, site.Admin.Get("belreviaRemarkMan.aspx"));

@@ -76,6 +76,12 @@ namespace Belrevia.Cms.Tests
             return Admin.Find(Admin.Get("belreviaCategory.aspx"), "- " + name + " <a href=\"belreviaCategoryEdit.aspx\\?sType=sT&amp;id=(\\d+)");
         }
 
+        /// <summary>A new class in a new column, for articles whose place does not matter.</summary>
+        public string NewClass()
+        {
+            return AddClass(AddColumn(Name("栏目")), Name("分类"));
+        }
+
         public string AddArticle(string cls, string topic, string content = "正文", bool classic = false)
         {
             List<string> form = new List<string> { "sTitle", topic, "sCla", cls, "sAuthor", "作者", "sTime", "", "s", content };
