@@ -130,9 +130,9 @@ namespace Belrevia.Cms.Tests
         [Fact]
         public void AddLinkShowsOnTheHomePage()
         {
-            string name = site.Name("新链接");
+            string name = site.Name("新'链接");
             Assert.Contains("链接添加成功", admin.Post("belreviaLinkAdd.aspx", "sName", name, "sAddress", "http://example.net/", "sPicUrl", "pic.gif"));
-            Assert.Contains("<a href='http://example.net/' target='_blank' title='" + name + "'><img src='pic.gif'", new Browser().Get("Index.aspx"));
+            Assert.Contains("<a href='http://example.net/' target='_blank' title='" + name.Replace("'", "&#39;") + "'><img src='pic.gif'", new Browser().Get("Index.aspx"));
         }
 
         [Fact]
@@ -152,10 +152,12 @@ namespace Belrevia.Cms.Tests
         {
             string article = site.AddArticle(site.NewClass(), site.Name("评论文章"));
             string body = site.Name("评论内容");
-            new Browser().Remark(article, "访客", body);
+            Browser visitor = new Browser();
+            visitor.Headers.Add("X-Forwarded-For", "10.9.8.7");
+            visitor.Remark(article, "访客", body);
             string page = admin.Get("belreviaRemarkMan.aspx");
             string remark = admin.Find(page, "value=\"(\\d+)\" /> <a href=\"TopicRead.aspx\\?id=" + article + "\">" + article + "</a> 访客：" + body + " ");
-            Assert.Contains(body + " ", page);
+            Assert.Matches(body + " [^<]* 127.0.0.1<br />", page);
             page = admin.Post("belreviaRemarkMan.aspx", "TopicID", remark);
             Assert.Contains("删除评论成功", page);
             Assert.DoesNotContain(body, page);

@@ -81,7 +81,7 @@ namespace Belrevia.Cms.Tests
             string topic = site.Name("Needle搜索");
             string article = site.AddArticle(site.NewClass(), topic);
             string page = new Browser().Get("Search.aspx?str=needle");
-            Assert.Contains("<a href='TopicRead.aspx?id=" + article + "'><B style='color:black;background-color:#A7EDFA'>needle</B>", page);
+            Assert.Contains("<a href='TopicRead.aspx?id=" + article + "'><B style='color:black;background-color:#A7EDFA'>Needle</B>搜索", page);
             Assert.DoesNotContain("TopicRead.aspx", new Browser().Get("Search.aspx?str=" + site.Name("无此")));
         }
 
@@ -89,11 +89,13 @@ namespace Belrevia.Cms.Tests
         public void RssFeedParsesWithNamesIntact()
         {
             string topic = site.Name("订阅文章");
-            string article = site.AddArticle(site.NewClass(), topic);
+            site.Admin.Post("belreviaAddArt.aspx", "sTitle", topic, "sCla", site.NewClass(), "sAuthor", "甲&乙", "sTime", "", "s", "正文");
+            string article = site.Admin.Find(site.Admin.Get("belreviaBody.aspx"), "belreviaEditArt.aspx\\?id=(\\d+)\">" + topic + "<");
             XDocument feed = XDocument.Load(new MemoryStream(new Browser().Bytes("belreviaRss.aspx")));
             Assert.Equal("Belrevia CMS Rss Feed", feed.Root.Element("channel").Element("title").Value);
             XElement item = feed.Descendants("item").Single(i => i.Element("title").Value == topic);
             Assert.Equal(Site.Root + "TopicRead.aspx?id=" + article, item.Element("link").Value);
+            Assert.Equal("甲&乙", item.Element("author").Value);
         }
 
         [Fact]
@@ -128,6 +130,8 @@ namespace Belrevia.Cms.Tests
             page = visitor.Get("ReplyInfo.aspx?dir=err&info=" + System.Uri.EscapeDataString("出错") + "&url=Search.aspx");
             Assert.Contains("<img src='images/err.gif'>", page);
             Assert.Contains("<font color='#FF0000'>出错</font>", page);
+            page = visitor.Get("ReplyInfo.aspx?info=x&url=" + System.Uri.EscapeDataString("http://example.com/"));
+            Assert.Contains("<meta http-equiv='refresh' content='1;url=Index.aspx'>", page);
         }
     }
 }

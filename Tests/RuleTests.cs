@@ -96,6 +96,8 @@ namespace Belrevia.Cms.Tests
             Browser visitor = new Browser();
             visitor.Cookies.Add(new Cookie("BelreviaSkin", "skin=5", "/", "127.0.0.1"));
             Assert.Contains("href=\"/Skin/Default/style.css\"", visitor.Get("Index.aspx"));
+            visitor.Cookies.Add(new Cookie("BelreviaSkin", "skin=abc", "/", "127.0.0.1"));
+            Assert.Contains("href=\"/Skin/Default/style.css\"", visitor.Get("Index.aspx"));
             visitor.Get("SkinSet.aspx?sKey=9");
             Assert.Equal("skin=0", visitor.Cookies.GetCookies(new System.Uri(Site.Root))["BelreviaSkin"].Value);
         }

@@ -109,6 +109,7 @@ namespace Belrevia.Cms.Tests
         public readonly CookieContainer Cookies = new CookieContainer();
         readonly HttpClient http;
         public Uri Url;
+        public System.Net.Http.Headers.HttpRequestHeaders Headers { get { return http.DefaultRequestHeaders; } }
 
         public Browser()
         {

@@ -5,8 +5,8 @@ using System.Web;
 namespace Belrevia.Cms.DBUtility
 {
    /// <summary>
-   /// Both connection strings are set once, when the type initializes; the Access path reads the
-   /// current HTTP request, so first use outside a request fails.
+   /// Both connection strings are set once, when the type initializes; the Access path is under the
+   /// application's folder, so first use may come outside a request.
    /// </summary>
    public abstract class DbHelper
     {
@@ -34,7 +34,7 @@ namespace Belrevia.Cms.DBUtility
        /// <summary>
        /// 网站键值accconnstr
        /// </summary>
-       private static readonly string accconnstr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + HttpContext.Current.Request.PhysicalApplicationPath + System.Configuration.ConfigurationManager.AppSettings["BelreviaDbPath"];
+       private static readonly string accconnstr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + HttpRuntime.AppDomainAppPath + System.Configuration.ConfigurationManager.AppSettings["BelreviaDbPath"];
     }
 
 }

@@ -1000,7 +1000,7 @@ namespace Belrevia.Cms.ACCDAL
         {
             if (string.IsNullOrEmpty(str))
             {
-                return string.Empty;
+                return "NULL";
             }
             List<string> ids = new List<string>();
             foreach (string s in str.Split(','))
@@ -1011,7 +1011,7 @@ namespace Belrevia.Cms.ACCDAL
                     ids.Add(n.ToString());
                 }
             }
-            return string.Join(",", ids.ToArray());
+            return ids.Count == 0 ? "NULL" : string.Join(",", ids.ToArray());
         }
     }
 }

@@ -435,7 +435,7 @@ namespace Belrevia.Cms.SQLDAL
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.CommandText = "InsertArt";
                 cmd.Parameters.AddWithValue("@Topic", art.topic);
-                cmd.Parameters.AddWithValue("@Time", art.addtime.ToString());
+                cmd.Parameters.AddWithValue("@Time", art.addtime.ToString("s"));
                 cmd.Parameters.AddWithValue("@Content", art.content);
                 cmd.Parameters.AddWithValue("@Author", art.author);
                 cmd.Parameters.AddWithValue("@ColumnId", art.columnid);
@@ -691,7 +691,7 @@ namespace Belrevia.Cms.SQLDAL
                 cmd.CommandText = "ArtExec";
                 cmd.Parameters.AddWithValue("@SetExec",3);
                 cmd.Parameters.AddWithValue("@topic",art.topic);
-                cmd.Parameters.AddWithValue("@time",art.addtime.ToString());
+                cmd.Parameters.AddWithValue("@time",art.addtime.ToString("s"));
                 cmd.Parameters.AddWithValue("@content",art.content);
                 cmd.Parameters.AddWithValue("@author",art.author);
                 cmd.Parameters.AddWithValue("@columnid",art.columnid);

@@ -20,7 +20,7 @@ namespace Belrevia.Cms.Utility
         {
             if (HttpContext.Current.Request.Cookies != null && HttpContext.Current.Request.Cookies["BelreviaSkin"] != null)
             {
-                sNum = Convert.ToInt32(HttpContext.Current.Request.Cookies["BelreviaSkin"].Values["skin"]);
+                int.TryParse(HttpContext.Current.Request.Cookies["BelreviaSkin"].Values["skin"], out sNum);
             }
 
             this.sArray = ConfigurationSettings.AppSettings["BelreviaSkins"].Split(';');
@@ -144,10 +144,10 @@ namespace Belrevia.Cms.Utility
 			return str.Replace("'","''");
 		}
 
-		//客户端说文件头判断
+		//客户端地址判断
 		protected string getIp()
 		{
-			string ip = Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
+			string ip = Request.ServerVariables["REMOTE_ADDR"];
 			if(ip == null || ip == String.Empty) 
 			{ 
 				ip = Request.ServerVariables["REMOTE_ADDR"]; 
@@ -227,9 +227,7 @@ namespace Belrevia.Cms.Utility
 			{
 				return "";
 			}
-			sStr = sStr.ToLower();
-			str = str.ToLower();
-			return sStr.Replace(str, "<B style='color:black;background-color:#A7EDFA'>"+str+"</B>");
+			return System.Text.RegularExpressions.Regex.Replace(sStr, System.Text.RegularExpressions.Regex.Escape(str), "<B style='color:black;background-color:#A7EDFA'>$0</B>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		}
 
 		//截取字段

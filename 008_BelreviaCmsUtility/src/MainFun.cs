@@ -143,7 +143,7 @@ namespace Belrevia.Cms.Utility
         /// </summary>
         protected string getIp()
         {
-            string ip = Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
+            string ip = Request.ServerVariables["REMOTE_ADDR"];
 
             if (ip == null || ip == string.Empty)
             {
@@ -463,10 +463,7 @@ namespace Belrevia.Cms.Utility
             {
                 return "";
             }
-            sStr = sStr.ToLower();
-            str = str.ToLower();
-
-            return sStr.Replace(str, "<B style='color:black;background-color:#A7EDFA'>" + str + "</B>");
+            return System.Text.RegularExpressions.Regex.Replace(sStr, System.Text.RegularExpressions.Regex.Escape(str), "<B style='color:black;background-color:#A7EDFA'>$0</B>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
         #endregion
@@ -563,7 +560,7 @@ namespace Belrevia.Cms.Utility
         /// <param name="newValue"></param>
         protected void AppSettingsSave(string strKey, string newValue)
         {
-            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Configuration config = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~");
             if (AppSettingsKeyExists(strKey, config))
             {
                 config.AppSettings.Settings[strKey].Value = newValue;

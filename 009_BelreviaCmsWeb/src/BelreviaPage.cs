@@ -28,7 +28,7 @@ namespace Belrevia.Cms.Web
         /// <summary>
         /// Replaces every control on the page with one skin user control. The skin is the cookie's
         /// index into the semicolon-separated BelreviaSkins setting; index 0 is used when the cookie
-        /// is absent or out of range.
+        /// is absent, not a number or out of range.
         /// </summary>
         internal void BelreviaSkinUrl(string sName)
         {
@@ -38,7 +38,7 @@ namespace Belrevia.Cms.Web
             int sKey = 0;
             if (Request.Cookies != null && Request.Cookies["BelreviaSkin"] != null)
             {
-                sKey = Convert.ToInt32(Request.Cookies["BelreviaSkin"].Values["skin"]);
+                int.TryParse(Request.Cookies["BelreviaSkin"].Values["skin"], out sKey);
                 if (sKey < 0 || sKey > SkinArray.GetUpperBound(0))
                 {
                     sKey = 0;

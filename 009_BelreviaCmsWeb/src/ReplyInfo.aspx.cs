@@ -14,6 +14,7 @@ namespace Belrevia.Cms.Web {
         protected void Page_Load( object sender, System.EventArgs e ) {
             string info = Request.QueryString["info"];
             string url = Request.QueryString["url"];
+            if( url != null && !System.Text.RegularExpressions.Regex.IsMatch( url, @"^\w[^:?]*(\?|$)" ) ) url = "Index.aspx";
             if( Request.QueryString["dir"] == "err" ) { ShowErrInfo( info, url ); return; }
             Loading( info, url );
         }

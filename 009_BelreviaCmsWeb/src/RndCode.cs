@@ -12,8 +12,8 @@ namespace Belrevia.Cms.Web {
 
         /// <summary> 页面 </summary>
         protected void Page_Load( object sender, System.EventArgs e ) {
-            int GenNum = Convert.ToInt32( Request.QueryString["n"].Trim() );
-            int GenWid = Convert.ToInt32( Request.QueryString["w"].Trim() );
+            int GenNum = Math.Min( Convert.ToInt32( Request.QueryString["n"].Trim() ), 10 );
+            int GenWid = Math.Min( Convert.ToInt32( Request.QueryString["w"].Trim() ), 200 );
             string ftcolor = Request.QueryString["ftcolor"].Trim();
             string bgcolor = Request.QueryString["bgcolor"].Trim();
             string drcolor = Request.QueryString["drcolor"].Trim();
@@ -53,8 +53,8 @@ namespace Belrevia.Cms.Web {
             for( int i = 0; i < 10; i++ ) {
                 int rx1 = rnd.Next( bmp.Width );
                 int rx2 = rnd.Next( bmp.Width );
-                int ry1 = rnd.Next( bmp.Width );
-                int ry2 = rnd.Next( bmp.Width );
+                int ry1 = rnd.Next( bmp.Height );
+                int ry2 = rnd.Next( bmp.Height );
                 g.DrawLine( new Pen( Color.FromName( drcolor ) ), rx1, ry1, rx2, ry2 );
             }
             // 写入图片中 

@@ -189,12 +189,12 @@ namespace Belrevia.Cms.Web
 
         #region Web 窗体设计器生成的代码
         /// <summary>
-        /// Every ItemCreated handler is wired before base.OnInit and before any binding.
+        /// Every ItemCreated handler is wired before base.OnInit and before any binding, the sidebars' only when present.
         /// </summary>
         override protected void OnInit(EventArgs e)
         {
-            this.ListClaArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListClaArt_Created);
-            this.ListHotArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListHotArt_Created);
+            if (this.ListClaArt != null) this.ListClaArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListClaArt_Created);
+            if (this.ListHotArt != null) this.ListHotArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListHotArt_Created);
             this.ClassList.ItemCreated += new System.Web.UI.WebControls.DataListItemEventHandler(this.ClassList_Created);
             this.rColumn.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.rColumn_Created);
             this.ContList.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ContList_Created);

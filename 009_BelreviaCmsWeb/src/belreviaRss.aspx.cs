@@ -20,7 +20,7 @@ namespace Belrevia.Cms.Web
         protected void Page_Load(object sender, EventArgs e)
         {
             UrlPath = Request.Url.AbsoluteUri.Substring(0, Request.Url.AbsoluteUri.LastIndexOf("/"));
-            cTime = System.DateTime.Now.ToString();
+            cTime = System.DateTime.UtcNow.ToString("r");
             Response.AppendHeader("Content-Type", "application/xml");
             RssContent();
         }
@@ -43,8 +43,8 @@ namespace Belrevia.Cms.Web
                 rss.Append("\t\t\t<title>" + RssEnc(dt.Rows[i]["Topic"].ToString()) + "</title>");
                 rss.Append("\t\t\t<link>" + UrlPath + "/TopicRead.aspx?id=" + dt.Rows[i]["ID"].ToString() + "</link>");
                 rss.Append("\t\t\t<description>" + RssEnc(CutStr(dt.Rows[i]["Content"].ToString(), 70)) + "</description>");
-                rss.Append("\t\t\t<author>" + dt.Rows[i]["Author"].ToString() + "</author>");
-                rss.Append("\t\t\t<pubDate>" + Convert.ToDateTime(dt.Rows[i]["AddTime"]).ToString("g") + "</pubDate>");
+                rss.Append("\t\t\t<author>" + RssEnc(dt.Rows[i]["Author"].ToString()) + "</author>");
+                rss.Append("\t\t\t<pubDate>" + Convert.ToDateTime(dt.Rows[i]["AddTime"]).ToUniversalTime().ToString("r") + "</pubDate>");
                 rss.Append("\t\t</item>");
             }
             rss.Append("\t</channel>");

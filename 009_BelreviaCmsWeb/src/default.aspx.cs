@@ -179,9 +179,8 @@ namespace Belrevia.Cms.Web
                     BelreviaLabel sName = (BelreviaLabel)(e.Item.FindControl("sName"));
                     if (sName != null)
                     {
-                        // The link's url, name and logo are inserted into the markup as they are,
-                        // without TextEnc.
-                        sName.Text = "<a href='" + ml.url + "' target='_blank' title='" + ml.name + "'><img src='" + ml.logo + "' style='border:0px;'></a>";
+                        // The link's url, name and logo are attribute-encoded into the markup.
+                        sName.Text = "<a href='" + HttpUtility.HtmlAttributeEncode(ml.url) + "' target='_blank' title='" + HttpUtility.HtmlAttributeEncode(ml.name) + "'><img src='" + HttpUtility.HtmlAttributeEncode(ml.logo) + "' style='border:0px;'></a>";
                     }
                 }
             }
@@ -189,12 +188,12 @@ namespace Belrevia.Cms.Web
 
         #region Web 窗体设计器生成的代码
         /// <summary>
-        /// All six ItemCreated handlers are wired before base.OnInit.
+        /// All six ItemCreated handlers are wired before base.OnInit, the sidebars' only when present.
         /// </summary>
         override protected void OnInit(EventArgs e)
         {
-            this.ListClaArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListClaArt_Created);
-            this.ListHotArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListHotArt_Created);
+            if (this.ListClaArt != null) this.ListClaArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListClaArt_Created);
+            if (this.ListHotArt != null) this.ListHotArt.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ListHotArt_Created);
             this.ColumnList.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ColumnList_Created);
             this.rColumn.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.rColumn_Created);
             this.ContList.ItemCreated += new System.Web.UI.WebControls.RepeaterItemEventHandler(this.ContList_Created);

@@ -189,7 +189,7 @@ class SqlServer
     /// <summary>Runs stored procedure proc as Belrevia.sql defines it; returns its output value.</summary>
     static object Run(SqliteConnection db, string proc, Dictionary<string, object> a, Tds w)
     {
-        // @Time comes as text, as the web's culture writes it; SQLite keeps times as ISO text.
+        // @Time comes as ISO 8601 text; SQLite keeps times as ISO text.
         if (a.ContainsKey("@Time"))
             a["@Time"] = DateTime.Parse((string)a["@Time"]).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         string tb = Arg(a, "@tbName"), fields = Arg(a, "@strFields"), where = Arg(a, "@strWhere");
