@@ -89,8 +89,7 @@ namespace Belrevia.Cms.Tests
         public void RssFeedParsesWithNamesIntact()
         {
             string topic = site.Name("订阅文章");
-            site.Admin.Post("belreviaAddArt.aspx", "sTitle", topic, "sCla", site.NewClass(), "sAuthor", "甲&乙", "sTime", "", "s", "正文");
-            string article = site.Admin.Find(site.Admin.Get("belreviaBody.aspx"), "belreviaEditArt.aspx\\?id=(\\d+)\">" + topic + "<");
+            string article = site.AddArticle(site.NewClass(), topic, author: "甲&乙");
             XDocument feed = XDocument.Load(new MemoryStream(new Browser().Bytes("belreviaRss.aspx")));
             Assert.Equal("Belrevia CMS Rss Feed", feed.Root.Element("channel").Element("title").Value);
             XElement item = feed.Descendants("item").Single(i => i.Element("title").Value == topic);

@@ -82,9 +82,9 @@ namespace Belrevia.Cms.Tests
             return AddClass(AddColumn(Name("栏目")), Name("分类"));
         }
 
-        public string AddArticle(string cls, string topic, string content = "正文", bool classic = false)
+        public string AddArticle(string cls, string topic, string content = "正文", bool classic = false, string author = "作者")
         {
-            List<string> form = new List<string> { "sTitle", topic, "sCla", cls, "sAuthor", "作者", "sTime", "", "s", content };
+            List<string> form = new List<string> { "sTitle", topic, "sCla", cls, "sAuthor", author, "sTime", "", "s", content };
             if (classic)
                 form.AddRange(new[] { "isClassic", "on" });
             Admin.Post("belreviaAddArt.aspx", form.ToArray());

@@ -148,10 +148,6 @@ namespace Belrevia.Cms.Utility
 		protected string getIp()
 		{
 			string ip = Request.ServerVariables["REMOTE_ADDR"];
-			if(ip == null || ip == String.Empty) 
-			{ 
-				ip = Request.ServerVariables["REMOTE_ADDR"]; 
-			}
 			if(ip.IndexOf("'")>-1)
 			{
 				ip = "0.0.0.0";

@@ -145,11 +145,6 @@ namespace Belrevia.Cms.Utility
         {
             string ip = Request.ServerVariables["REMOTE_ADDR"];
 
-            if (ip == null || ip == string.Empty)
-            {
-                ip = Request.ServerVariables["REMOTE_ADDR"];
-            }
-
             if (ip.IndexOf("'") > -1)
             {
                 ip = "0.0.0.0";
