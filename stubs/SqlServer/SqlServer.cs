@@ -1,5 +1,5 @@
 // SQL Server stand-in for Belrevia CMS (not SQL Server): a small TDS 7.4 responder on
-// 127.0.0.1 that answers Mono's SqlClient with the database of 007_BelreviaCmsSQLDAL/Belrevia.sql.
+// 127.0.0.1 that answers Mono's SqlClient with the database of Belrevia.Cms.SQLDAL/Belrevia.sql.
 // The data lives in SQLite (Mono.Data.Sqlite); a new data file gets the script's tables and its
 // administrator, and each stored procedure runs as the script defines it, translated to SQLite.
 // Usage: mono SqlServer.exe <port> <data file> <Belrevia.sql>
