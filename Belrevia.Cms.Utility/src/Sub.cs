@@ -255,8 +255,8 @@ namespace Belrevia.Cms.Utility
 			if (Request.Cookies != null && Request.Cookies["BelreviaUser"] != null)
 			{
 				string UID = Server.UrlDecode(Request.Cookies["BelreviaUser"].Values["UserID"]);
-				string UKY = Request.Cookies["BelreviaUser"].Values["UserKey"];
-				if (Business.UserLogin(UID, UKY) != 1)
+				string UKey = Request.Cookies["BelreviaUser"].Values["UserKey"];
+				if (Business.UserLogin(UID, UKey) != 1)
 				{
 					Response.Redirect("belreviaLogin.aspx");
 				}

@@ -19,7 +19,7 @@ namespace Belrevia.Cms.Web {
             string drcolor = Request.QueryString["drcolor"].Trim();
             // 设置验证码文本字体 
             string rndFont = "Arial";
-            int rndLen = 9; // 验证码字体大小
+            int rndSize = 9; // 验证码字体大小
             int code = 0; // 临时生成的验证码
             Random rnd = new Random();
             StringBuilder rndCode = new StringBuilder(); // 声明构造生成验证码的字符串
@@ -39,9 +39,9 @@ namespace Belrevia.Cms.Web {
             }
             // 确定背景及字体颜色
             Color bc = System.Drawing.Color.FromName( bgcolor );
-            Color fh = Color.FromName( ftcolor );
+            Color fc = Color.FromName( ftcolor );
             // 声明字体，字体类型：Font字体实例化类
-            Font ft = new Font( rndFont, rndLen, FontStyle.Bold );
+            Font ft = new Font( rndFont, rndSize, FontStyle.Bold );
             // 声明裁定位图（高、宽）
             Bitmap bmp = new Bitmap( GenWid, 18, PixelFormat.Format32bppArgb );
             // 声明显示范围区域
@@ -58,7 +58,7 @@ namespace Belrevia.Cms.Web {
                 g.DrawLine( new Pen( Color.FromName( drcolor ) ), rx1, ry1, rx2, ry2 );
             }
             // 写入图片中 
-            g.DrawString( rndCode.ToString(), ft, new SolidBrush( fh ), 1, 1 );
+            g.DrawString( rndCode.ToString(), ft, new SolidBrush( fc ), 1, 1 );
             // 将流放入客户端
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             bmp.Save( ms, System.Drawing.Imaging.ImageFormat.Gif );

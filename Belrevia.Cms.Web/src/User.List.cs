@@ -71,8 +71,8 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Article of = (Belrevia.Cms.Model.Article)e.Item.DataItem;
-                if (of != null)
+                Belrevia.Cms.Model.Article art = (Belrevia.Cms.Model.Article)e.Item.DataItem;
+                if (art != null)
                 {
                     BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
 
@@ -80,7 +80,7 @@ namespace Belrevia.Cms.Web
                     {
                         // The topic is cut to 24 characters before encoding, so the limit applies
                         // to the raw text.
-                        sTopic.Text = "<a href='TopicRead.aspx?id=" + of.id + "'>" + TextEnc(CutStr(of.topic.ToString(), 24)) + "</a>";
+                        sTopic.Text = "<a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 24)) + "</a>";
                     }
                 }
             }
@@ -89,14 +89,14 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Article of = (Belrevia.Cms.Model.Article)e.Item.DataItem;
-                if (of != null)
+                Belrevia.Cms.Model.Article art = (Belrevia.Cms.Model.Article)e.Item.DataItem;
+                if (art != null)
                 {
                     BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
 
                     if (sTopic != null)
                     {
-                        sTopic.Text = "<a href='TopicRead.aspx?id=" + of.id + "'>" + TextEnc(CutStr(of.topic.ToString(), 24)) + "</a>";
+                        sTopic.Text = "<a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 24)) + "</a>";
                     }
                 }
             }
@@ -165,21 +165,21 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Article of = (Belrevia.Cms.Model.Article)(e.Item.DataItem);
-                if (of != null)
+                Belrevia.Cms.Model.Article art = (Belrevia.Cms.Model.Article)(e.Item.DataItem);
+                if (art != null)
                 {
                     BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
                     BelreviaLabel sClassic = (BelreviaLabel)e.Item.FindControl("sClassic");
                     if (sTopic != null)
                     {
                         // The topic is cut to 54 characters, and addtime is shown as date only.
-                        sTopic.Text = " <a href='TopicRead.aspx?id=" + of.id + "'>" + TextEnc(CutStr(of.topic.ToString(), 54)) + "</a> <small>::" + Convert.ToDateTime(of.addtime).ToString("yyyy-MM-dd") + "::</small>"; ;
+                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 54)) + "</a> <small>::" + Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd") + "::</small>"; ;
                     }
                     if (sClassic != null)
                     {
                         // The image is chosen by the article's classic value, such as
                         // images/<classic>.gif under this template's folder.
-                        sClassic.Text = "<img src='" + TemplateSourceDirectory + "/images/" + of.classic + ".gif'>";
+                        sClassic.Text = "<img src='" + TemplateSourceDirectory + "/images/" + art.classic + ".gif'>";
                     }
                 }
             }

@@ -181,8 +181,8 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Remark of = (Belrevia.Cms.Model.Remark)(e.Item.DataItem);
-                if (of != null)
+                Belrevia.Cms.Model.Remark remark = (Belrevia.Cms.Model.Remark)(e.Item.DataItem);
+                if (remark != null)
                 {
                     BelreviaLabel rName = (BelreviaLabel)(e.Item.FindControl("rName"));
                     BelreviaLabel rBody = (BelreviaLabel)(e.Item.FindControl("rBody"));
@@ -191,15 +191,15 @@ namespace Belrevia.Cms.Web
                     {
                         // The nickname goes through TextEnc, while the body goes through
                         // RemarkEnc.
-                        rName.Text = TextEnc(of.nickname.ToString());
+                        rName.Text = TextEnc(remark.nickname.ToString());
                     }
                     if (rBody != null)
                     {
-                        rBody.Text = RemarkEnc(of.body.ToString());
+                        rBody.Text = RemarkEnc(remark.body.ToString());
                     }
                     if (rTime != null)
                     {
-                        rTime.Text = of.addtime.ToString();
+                        rTime.Text = remark.addtime.ToString();
                     }
                 }
             }

@@ -46,18 +46,18 @@ namespace Belrevia.Cms.Web
         {
             if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
             {
-                Article artmodel = (Article)e.Item.DataItem;
-                if (artmodel != null)
+                Article art = (Article)e.Item.DataItem;
+                if (art != null)
                 {
-                    BelreviaLabel tpicitem = (BelreviaLabel)e.Item.FindControl("sTopic");
-                    BelreviaLabel clasitem = (BelreviaLabel)e.Item.FindControl("sClassic");
-                    if (tpicitem != null)
+                    BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
+                    BelreviaLabel sClassic = (BelreviaLabel)e.Item.FindControl("sClassic");
+                    if (sTopic != null)
                     {
-                        tpicitem.Text = " <a href='TopicRead.aspx?id=" + artmodel.id.ToString() + "'>" + sEnc(TextEnc(CutStr(artmodel.topic.ToString(), 64)),str) + "</a> <small>::" + Convert.ToDateTime(artmodel.addtime).ToString("yyyy-MM-dd") + "::</small>";
+                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id.ToString() + "'>" + sEnc(TextEnc(CutStr(art.topic.ToString(), 64)),str) + "</a> <small>::" + Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd") + "::</small>";
                     }
-                    if (clasitem != null)
+                    if (sClassic != null)
                     {
-                        clasitem.Text = "<img src='" + TemplateSourceDirectory + "/images/" + artmodel.classic.ToString() + ".gif'>";
+                        sClassic.Text = "<img src='" + TemplateSourceDirectory + "/images/" + art.classic.ToString() + ".gif'>";
                     }
                 }
             }

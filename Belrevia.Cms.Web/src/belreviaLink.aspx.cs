@@ -28,8 +28,8 @@ namespace Belrevia.Cms.Web
                 string tID = Request.Form["TopicID"];
                 if (!string.IsNullOrEmpty(tID))
                 {
-                    int FlushNum = Business.DelLink(tID);
-                    if (FlushNum > 0)
+                    int DelNum = Business.DelLink(tID);
+                    if (DelNum > 0)
                     {
                         HttpRuntime.Cache.Remove("ShowMyLink");
                         SetInfo("系统提示：删除链接成功，请稍候...", "belreviaLinkMan.aspx");

@@ -28,8 +28,8 @@ namespace Belrevia.Cms.Web
                 string tID = Request.Form["TopicID"];
                 if (tID != null && tID.Trim() != "")
                 {
-                    int nID = Business.RemarkDel(tID);
-                    if (nID > 0)
+                    int DelNum = Business.RemarkDel(tID);
+                    if (DelNum > 0)
                     {
                         SetInfo("系统提示：删除评论成功，请稍候...", "belreviaRemarkMan.aspx");
                     }

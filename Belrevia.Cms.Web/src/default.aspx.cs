@@ -55,8 +55,8 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Article of = (Belrevia.Cms.Model.Article)e.Item.DataItem;
-                if (of != null)
+                Belrevia.Cms.Model.Article art = (Belrevia.Cms.Model.Article)e.Item.DataItem;
+                if (art != null)
                 {
                     BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
 
@@ -64,7 +64,7 @@ namespace Belrevia.Cms.Web
                     {
                         // The topic is cut to 24 characters before TextEnc, so the cut counts raw
                         // characters.
-                        sTopic.Text = "<a href='TopicRead.aspx?id=" + of.id + "'>" + TextEnc(CutStr(of.topic.ToString(), 24)) + "</a>";
+                        sTopic.Text = "<a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 24)) + "</a>";
                     }
                 }
             }
@@ -73,14 +73,14 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Article of = (Belrevia.Cms.Model.Article)e.Item.DataItem;
-                if (of != null)
+                Belrevia.Cms.Model.Article art = (Belrevia.Cms.Model.Article)e.Item.DataItem;
+                if (art != null)
                 {
                     BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
 
                     if (sTopic != null)
                     {
-                        sTopic.Text = "<a href='TopicRead.aspx?id=" + of.id + "'>" + TextEnc(CutStr(of.topic.ToString(), 24)) + "</a>";
+                        sTopic.Text = "<a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 24)) + "</a>";
                     }
                 }
             }
@@ -90,15 +90,15 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.ItemList of = (Belrevia.Cms.Model.ItemList)e.Item.DataItem;
-                if (of != null)
+                Belrevia.Cms.Model.ItemList li = (Belrevia.Cms.Model.ItemList)e.Item.DataItem;
+                if (li != null)
                 {
                     BelreviaLabel sName = (BelreviaLabel)e.Item.FindControl("sName");
                     if (sName != null)
                     {
                         // A column link carries only nT, so the list page opens at the column
                         // level with no class chosen.
-                        sName.Text = "<a href='TopicList.aspx?nT=" + of.id + "'>" + of.item + "</a>";
+                        sName.Text = "<a href='TopicList.aspx?nT=" + li.id + "'>" + li.item + "</a>";
                     }
                 }
             }
@@ -149,8 +149,8 @@ namespace Belrevia.Cms.Web
         {
             if ((e.Item.ItemType == ListItemType.Item) || (e.Item.ItemType == ListItemType.AlternatingItem))
             {
-                Belrevia.Cms.Model.Article of = (Belrevia.Cms.Model.Article)(e.Item.DataItem);
-                if (of != null)
+                Belrevia.Cms.Model.Article art = (Belrevia.Cms.Model.Article)(e.Item.DataItem);
+                if (art != null)
                 {
                     BelreviaLabel sTopic = (BelreviaLabel)e.Item.FindControl("sTopic");
                     BelreviaLabel sClassic = (BelreviaLabel)e.Item.FindControl("sClassic");
@@ -158,13 +158,13 @@ namespace Belrevia.Cms.Web
                     {
                         // The topic is cut to 54 characters, and only the date part of addtime is
                         // shown.
-                        sTopic.Text = " <a href='TopicRead.aspx?id=" + of.id + "'>" + TextEnc(CutStr(of.topic.ToString(), 54)) + "</a> <small>::" + Convert.ToDateTime(of.addtime).ToString("yyyy-MM-dd") + "::</small>"; ;
+                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 54)) + "</a> <small>::" + Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd") + "::</small>"; ;
                     }
                     if (sClassic != null)
                     {
                         // The image path is built from the article's classic value under this
                         // template's images folder.
-                        sClassic.Text = "<img src='" + TemplateSourceDirectory + "/images/" + of.classic + ".gif'>";
+                        sClassic.Text = "<img src='" + TemplateSourceDirectory + "/images/" + art.classic + ".gif'>";
                     }
                 }
             }
