@@ -16,9 +16,7 @@ namespace Belrevia.Cms.DALFactory
 
             // The setting is used both as the assembly name and as the namespace prefix, so both
             // must match.
-            IDataAccess assembly = (IDataAccess)(Assembly.Load(classpath)).CreateInstance(classname);
-
-            return assembly;
+            return (IDataAccess)Assembly.Load(classpath).CreateInstance(classname);
         }
     }
 }

@@ -173,7 +173,7 @@ namespace Belrevia.Cms.Web
                     if (sTopic != null)
                     {
                         // The topic is cut to 54 characters, and addtime is shown as date only.
-                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 54)) + "</a> <small>::" + Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd") + "::</small>"; ;
+                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 54)) + "</a> <small>::" + art.addtime.ToString("yyyy-MM-dd") + "::</small>";
                     }
                     if (sClassic != null)
                     {

@@ -96,7 +96,7 @@ namespace Belrevia.Cms.Web
             sAuthor = art.author.ToString();
             sColumn = art.columnid.ToString();
             sClass = art.classid.ToString();
-            sAddTime = Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd");
+            sAddTime = art.addtime.ToString("yyyy-MM-dd");
             sViewNum = art.viewnum.ToString();
 
             sPoster = art.poster.ToString();

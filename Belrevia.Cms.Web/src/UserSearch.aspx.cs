@@ -53,7 +53,7 @@ namespace Belrevia.Cms.Web
                     BelreviaLabel sClassic = (BelreviaLabel)e.Item.FindControl("sClassic");
                     if (sTopic != null)
                     {
-                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id.ToString() + "'>" + sEnc(TextEnc(CutStr(art.topic.ToString(), 64)),str) + "</a> <small>::" + Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd") + "::</small>";
+                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id.ToString() + "'>" + sEnc(TextEnc(CutStr(art.topic.ToString(), 64)),str) + "</a> <small>::" + art.addtime.ToString("yyyy-MM-dd") + "::</small>";
                     }
                     if (sClassic != null)
                     {

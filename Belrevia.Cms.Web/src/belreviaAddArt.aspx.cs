@@ -48,7 +48,6 @@ namespace Belrevia.Cms.Web
             sList.DataBind();
             if (Request.RequestType == "POST")
             {
-                string sPoster = Server.UrlDecode(Request.Cookies["BelreviaUser"].Values["UserID"]);
                 if (Business.PostArticle(art) > 0)
                 {
                     ClearCache();

@@ -14,7 +14,6 @@ namespace Belrevia.Cms.Web
     public class Category : MainFun
     {
         protected Repeater rColumn;
-        private int sid;
 
         protected void Page_Load(object sender, EventArgs e)
         {

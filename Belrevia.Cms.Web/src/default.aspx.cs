@@ -158,7 +158,7 @@ namespace Belrevia.Cms.Web
                     {
                         // The topic is cut to 54 characters, and only the date part of addtime is
                         // shown.
-                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 54)) + "</a> <small>::" + Convert.ToDateTime(art.addtime).ToString("yyyy-MM-dd") + "::</small>"; ;
+                        sTopic.Text = " <a href='TopicRead.aspx?id=" + art.id + "'>" + TextEnc(CutStr(art.topic.ToString(), 54)) + "</a> <small>::" + art.addtime.ToString("yyyy-MM-dd") + "::</small>";
                     }
                     if (sClassic != null)
                     {
