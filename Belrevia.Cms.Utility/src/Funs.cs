@@ -58,7 +58,7 @@ namespace Belrevia.Cms.Utility
 			}
 		}
 
-		//取得当前访问的Node类型 ?nT=*
+		//取得当前访问的栏目编号 ?nT=*
 		protected int nT
 		{
 			get
@@ -79,7 +79,7 @@ namespace Belrevia.Cms.Utility
 			}
 		}
 
-		//取得当前访问的Quote类型 ?sT=*
+		//取得当前访问的分类编号 ?sT=*
 		protected int sT
 		{
 			get

@@ -67,7 +67,7 @@ namespace Belrevia.Cms.Utility
         }
 
         /// <summary>
-        /// 当前从URL获取的网站类型
+        /// 当前从URL获取的栏目编号
         /// </summary>
         protected int nT
         {
@@ -92,7 +92,7 @@ namespace Belrevia.Cms.Utility
         }
 
         /// <summary>
-        /// 当前从URL获取的节点类型
+        /// 当前从URL获取的分类编号
         /// </summary>
         protected int sT
         {

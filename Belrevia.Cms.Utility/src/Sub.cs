@@ -42,7 +42,7 @@ namespace Belrevia.Cms.Utility
 			}
 		}
 
-		//取得当前访问的Node类型 ?nT=*
+		//取得当前访问的栏目编号 ?nT=*
 		protected int nT
 		{
 			get
@@ -63,7 +63,7 @@ namespace Belrevia.Cms.Utility
 			}
 		}
 
-		//取得当前访问的Quote类型 ?sT=*
+		//取得当前访问的分类编号 ?sT=*
 		protected int sT
 		{
 			get
